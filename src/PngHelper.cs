@@ -75,8 +75,10 @@ namespace PngTest
 
         public static void GetImageByURL(string url, string savePath)
         {
-            WebClient client = new WebClient();
-            client.DownloadFile(url, savePath);
+            using (WebClient client = new WebClient())
+            {
+                client.DownloadFile(url, savePath);
+            }
         }
 
         /// <summary>
